@@ -13,6 +13,7 @@ namespace XCrossCropImage.SourceCode
         {
             InitializeComponent();
             GetStarted = new Command(GetStartdCommandAction);
+            BindingContext = this;
         }
 
         /// <summary>
