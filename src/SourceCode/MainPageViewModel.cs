@@ -21,8 +21,9 @@ namespace XCrossCropImage.SourceCode
 	/// </summary>
 	public class MainPageViewModel : ReactiveObject
 	{
-		private const string UPLOAD_IMAGE = "https://textscan.example:4343/upload";
-		private const string GET_OCR = "https://textscan.example:4343/do_ocr?src=";
+		private static readonly string OCR_SERVER = Environment.GetEnvironmentVariable("OCR_SERVER") ?? "https://textscan.example:4343";
+		private static readonly string UPLOAD_IMAGE = OCR_SERVER + "/upload";
+		private static readonly string GET_OCR = OCR_SERVER + "/do_ocr?src=";
 		private MediaFile file;
 		ImageSource _avatarImageSource;
 		string _response = "Default Value";
