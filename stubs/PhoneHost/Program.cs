@@ -30,10 +30,12 @@ namespace PhoneHost
             loop = new Loop();
             closed = false;
             SynchronizationContext.SetSynchronizationContext(loop);
-            Device.PlatformServices = new Platform();
-            DependencyService.RegisterSingleton<ISystemResourcesProvider>(new Platform());
-            DependencyService.RegisterSingleton<IShare>(new Phone());
-            DependencyService.RegisterSingleton<IXCrossCropImage>(new Phone());
+            var platform = new Platform();
+            var phone = new Phone();
+            Device.PlatformServices = platform;
+            DependencyService.RegisterSingleton<ISystemResourcesProvider>(platform);
+            DependencyService.RegisterSingleton<IShare>(phone);
+            DependencyService.RegisterSingleton<IXCrossCropImage>(phone);
             App app = null;
             loop.Run(() => app = new App());
             Print(app);
@@ -62,10 +64,10 @@ namespace PhoneHost
 
         static bool Tap(Application app, string tap)
         {
-            Page page = Visible(app.MainPage);
-            List<Element> shown = Shown(page).ToList();
             if (tap == "back")
                 return app.MainPage.SendBackButtonPressed();
+            Page page = Visible(app.MainPage);
+            List<Element> shown = Shown(page).ToList();
             if (tap == "swipe" && app.MainPage is CarouselPage carousel)
                 carousel.CurrentPage = carousel.Children[Math.Min(carousel.Children.IndexOf(carousel.CurrentPage) + 1, carousel.Children.Count - 1)];
             else if (tap.StartsWith("type ") && shown.OfType<Editor>().FirstOrDefault() is Editor editor)
