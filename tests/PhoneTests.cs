@@ -27,6 +27,15 @@ namespace XCrossCropImage.Tests
             return output.ToString().Split("> ")[ToImport.Length..];
         }
 
+        static string[] RunApart(ProcessStartInfo start, params string[] lines)
+        {
+            start.RedirectStandardInput = start.RedirectStandardOutput = true;
+            var phone = Process.Start(start);
+            phone.StandardInput.Write(string.Join("\n", ToImport) + "\n" + string.Join("\n", lines) + "\n");
+            phone.StandardInput.Close();
+            return phone.StandardOutput.ReadToEnd().Split("> ")[ToImport.Length..];
+        }
+
         [Fact]
         public void StartNewOcrAboutAndBackToClose()
         {
@@ -78,14 +87,29 @@ namespace XCrossCropImage.Tests
         }
 
         [Fact]
+        public void FailedOcrShowsTheToastAndKeepsThePhoto()
+        {
+            string[] screens = Run("gallery_line.png", Path.GetTempFileName(), "ocr_line.png");
+            Assert.Contains("toast: OCR failed, try again!", screens[2]);
+            Assert.Contains(OcrButton, screens[2]);
+        }
+
+        [Fact]
         public void NewOcrOfflineShowsTheToastAndStaysOnWelcome()
         {
-            var phone = Process.Start(new ProcessStartInfo("unshare", new[] { "-rn", "dotnet", typeof(PhoneHost.Program).Assembly.Location }) { RedirectStandardInput = true, RedirectStandardOutput = true });
-            phone.StandardInput.Write(string.Join("\n", ToImport) + "\n");
-            phone.StandardInput.Close();
-            string screen = phone.StandardOutput.ReadToEnd().Split("> ")[ToImport.Length];
+            string screen = RunApart(new ProcessStartInfo("unshare", new[] { "-rn", "dotnet", typeof(PhoneHost.Program).Assembly.Location }))[0];
             Assert.Contains("toast: Check your internet Connection!", screen);
             Assert.Contains(Welcome, screen);
+        }
+
+        [Fact]
+        public void UploadToAnUnreachableServerShowsTheToastAndGoesBackToImport()
+        {
+            var start = new ProcessStartInfo("dotnet", new[] { typeof(PhoneHost.Program).Assembly.Location });
+            start.Environment["OCR_SERVER"] = "http://127.0.0.1:1";
+            string screen = RunApart(start, "camera_line.png", Words)[1];
+            Assert.Contains("toast: Upload failed, try again!", screen);
+            Assert.Contains(Import, screen);
         }
     }
 }

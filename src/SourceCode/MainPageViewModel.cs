@@ -24,6 +24,7 @@ namespace XCrossCropImage.SourceCode
 		private static readonly string OCR_SERVER = Environment.GetEnvironmentVariable("OCR_SERVER") ?? "https://textscan.example:4343";
 		private static readonly string UPLOAD_IMAGE = OCR_SERVER + "/upload";
 		private static readonly string GET_OCR = OCR_SERVER + "/do_ocr?src=";
+		private static readonly HttpClient httpClient = new HttpClient();
 		private MediaFile file;
 		ImageSource _avatarImageSource;
 		string _response = "Default Value";
@@ -101,10 +102,10 @@ namespace XCrossCropImage.SourceCode
 					// Hides the buttons while the request runs so the command cannot be started
 					// again from the UI.
 					ProgressScreen();
-					HttpClient httpClient = new HttpClient();
 					// The key is appended to the query string exactly as the upload returned it,
 					// with no encoding.
 					var httpResponse = await httpClient.GetAsync(GET_OCR + ResponseKey);
+					httpResponse.EnsureSuccessStatusCode();
 					var resultJson = await httpResponse.Content.ReadAsStringAsync();
 
 					NewOcrResponse result = JsonConvert.DeserializeObject<NewOcrResponse>(resultJson);
@@ -116,7 +117,9 @@ namespace XCrossCropImage.SourceCode
 				}
 				catch (Exception exp)
 				{
-
+					// Back to the OCR screen, where the same key can be tried again.
+					OcrScreen();
+					DependencyService.Get<IShare>().ShowToast("OCR failed, try again!");
 				}
 			}
 			else
@@ -191,10 +194,20 @@ namespace XCrossCropImage.SourceCode
 					imageContent.Headers.ContentDisposition = new ContentDispositionHeaderValue("form-data") { Name = "sampleFile", FileName = "my_uploaded_image.jpg" };
 					MultipartFormDataContent formData = new MultipartFormDataContent("---8d0f01e6b3b5dafaaadaad");
 					formData.Add(imageContent);
-					HttpClient httpClient = new HttpClient();
-					var httpResponse = await httpClient.PostAsync(UPLOAD_IMAGE, formData);
-					// The raw response body is kept as the key that GET_OCR needs later.
-					ResponseKey = await httpResponse.Content.ReadAsStringAsync();
+					try
+					{
+						var httpResponse = await httpClient.PostAsync(UPLOAD_IMAGE, formData);
+						httpResponse.EnsureSuccessStatusCode();
+						// The raw response body is kept as the key that GET_OCR needs later.
+						ResponseKey = await httpResponse.Content.ReadAsStringAsync();
+					}
+					catch (Exception exp)
+					{
+						ImportImageScrren();
+						file.Dispose();
+						DependencyService.Get<IShare>().ShowToast("Upload failed, try again!");
+						return;
+					}
 					// OcrScreen runs before the preview is set, so the image view is visible when
 					// the source arrives.
 					OcrScreen();
@@ -252,11 +265,10 @@ namespace XCrossCropImage.SourceCode
 				}
 				catch (Exception exp)
 				{
-
+					DependencyService.Get<IShare>().ShowToast("Could not open the photo!");
 				}
 
-				// Null bytes send the user back to import, and in this path the file is not
-				// disposed.
+				// Null bytes send the user back to import.
 				if (cropedBytes != null)
 				{
 					ProgressScreen();
@@ -265,9 +277,19 @@ namespace XCrossCropImage.SourceCode
 					imageContent.Headers.ContentDisposition = new ContentDispositionHeaderValue("form-data") { Name = "sampleFile", FileName = "my_uploaded_image.jpg" };
 					MultipartFormDataContent formData = new MultipartFormDataContent("---8d0f01e6b3b5dafaaadaad");
 					formData.Add(imageContent);
-					HttpClient httpClient = new HttpClient();
-					var httpResponse = await httpClient.PostAsync(UPLOAD_IMAGE, formData);
-					ResponseKey = await httpResponse.Content.ReadAsStringAsync();
+					try
+					{
+						var httpResponse = await httpClient.PostAsync(UPLOAD_IMAGE, formData);
+						httpResponse.EnsureSuccessStatusCode();
+						ResponseKey = await httpResponse.Content.ReadAsStringAsync();
+					}
+					catch (Exception exp)
+					{
+						ImportImageScrren();
+						file.Dispose();
+						DependencyService.Get<IShare>().ShowToast("Upload failed, try again!");
+						return;
+					}
 					OcrScreen();
 					AvatarImageSource = ImageSource.FromStream(() =>
 					  {
@@ -279,6 +301,7 @@ namespace XCrossCropImage.SourceCode
 				else
 				{
 					ImportImageScrren();
+					file?.Dispose();
 				}
 			}
 
@@ -311,8 +334,8 @@ namespace XCrossCropImage.SourceCode
 		{
 			set
 			{
-				// Trim is called on the value, so the value must not be null.
-				if(value.Trim() == "")
+				// A null value counts as blank.
+				if(value == null || value.Trim() == "")
 				value = "No OCR output";
 
 				this.RaiseAndSetIfChanged(ref _response, value);
