@@ -115,7 +115,7 @@ namespace XCrossCropImage.SourceCode
 					ShareScreen();
 
 				}
-				catch (Exception exp)
+				catch (Exception)
 				{
 					// Back to the OCR screen, where the same key can be tried again.
 					OcrScreen();
@@ -179,7 +179,7 @@ namespace XCrossCropImage.SourceCode
 					// bytes, or null when there is nothing to upload.
 					cropedBytes = await CrossXMethod.Current.CropImageFromOriginalToBytes(file.Path);
 				}
-				catch (Exception exp)
+				catch (Exception)
 				{
 					throw;
 				}
@@ -201,7 +201,7 @@ namespace XCrossCropImage.SourceCode
 						// The raw response body is kept as the key that GET_OCR needs later.
 						ResponseKey = await httpResponse.Content.ReadAsStringAsync();
 					}
-					catch (Exception exp)
+					catch (Exception)
 					{
 						ImportImageScrren();
 						file.Dispose();
@@ -263,7 +263,7 @@ namespace XCrossCropImage.SourceCode
 					}
 					cropedBytes = await CrossXMethod.Current.CropImageFromOriginalToBytes(file.Path);
 				}
-				catch (Exception exp)
+				catch (Exception)
 				{
 					DependencyService.Get<IShare>().ShowToast("Could not open the photo!");
 				}
@@ -283,7 +283,7 @@ namespace XCrossCropImage.SourceCode
 						httpResponse.EnsureSuccessStatusCode();
 						ResponseKey = await httpResponse.Content.ReadAsStringAsync();
 					}
-					catch (Exception exp)
+					catch (Exception)
 					{
 						ImportImageScrren();
 						file.Dispose();
