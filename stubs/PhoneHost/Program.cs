@@ -60,7 +60,7 @@ namespace PhoneHost
         /// <summary>The element and all it holds, less what is hidden.</summary>
         static IEnumerable<Element> Shown(Element e) => e is VisualElement v && !v.IsVisible
             ? Enumerable.Empty<Element>()
-            : new[] { e }.Concat(((IElementController)e).LogicalChildren.SelectMany(Shown));
+            : new[] { e }.Concat(e.LogicalChildren.SelectMany(Shown));
 
         static bool Tap(Application app, string tap)
         {
@@ -73,7 +73,7 @@ namespace PhoneHost
             else if (tap.StartsWith("type ") && shown.OfType<Editor>().FirstOrDefault() is Editor editor)
                 editor.Text = tap.Substring(5);
             else if (shown.OfType<Button>().FirstOrDefault(b => b.Text == tap) is Button button)
-                ((IButtonController)button).SendClicked();
+                button.SendClicked();
             else if (page.ToolbarItems.FirstOrDefault(t => t.Text == tap) is ToolbarItem item)
                 ((IMenuItemController)item).Activate();
             else if (shown.OfType<FormsImage>().FirstOrDefault(i => (i.Source as FileImageSource)?.File == tap && i.GestureRecognizers.Count > 0) is FormsImage image)
