@@ -6,7 +6,7 @@ namespace XCrossCropImage.SourceCode
     public interface IShare
     {
         void Share(string sharedText);
-        void ShowToast(string massage);
+        void ShowToast(string message);
         void CloseApp();
     }
 }

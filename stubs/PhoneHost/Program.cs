@@ -136,7 +136,7 @@ namespace PhoneHost
         {
             public void Share(string sharedText) => Console.WriteLine("shared: " + sharedText);
 
-            public void ShowToast(string massage) => Console.WriteLine("toast: " + massage);
+            public void ShowToast(string message) => Console.WriteLine("toast: " + message);
 
             public void CloseApp()
             {

@@ -6,10 +6,10 @@ namespace XCrossCropImage.SourceCode.DPServices
     public class CrossXMethod
     {
         /// <summary>
-        /// With PublicationOnly, concurrent first calls may each run CreateMedia, but only one
+        /// With PublicationOnly, concurrent first calls may each run CreateXCrossCropImage, but only one
         /// result is kept.
         /// </summary>
-        static readonly Lazy<IXCrossCropImage> Implementation = new Lazy<IXCrossCropImage>(() => CreateMedia(), System.Threading.LazyThreadSafetyMode.PublicationOnly);
+        static readonly Lazy<IXCrossCropImage> Implementation = new Lazy<IXCrossCropImage>(() => CreateXCrossCropImage(), System.Threading.LazyThreadSafetyMode.PublicationOnly);
 
         /// <summary>
         /// Builds the exception to throw when no platform implementation is present.
@@ -27,7 +27,7 @@ namespace XCrossCropImage.SourceCode.DPServices
             }
         }
 
-        static IXCrossCropImage CreateMedia()
+        static IXCrossCropImage CreateXCrossCropImage()
         {
             // The value is null unless a platform project has registered an IXCrossCropImage
             // implementation.
